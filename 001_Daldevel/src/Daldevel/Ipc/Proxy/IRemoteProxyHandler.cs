@@ -1,0 +1,7 @@
+namespace Daldevel.Ipc.Proxy
+{
+    public interface IRemoteProxyHandler
+    {
+        object InvokeMethod(string methodName, object[] args);
+    }
+}

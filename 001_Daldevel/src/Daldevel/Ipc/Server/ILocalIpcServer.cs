@@ -1,0 +1,6 @@
+namespace Daldevel.Ipc.Server
+{
+    public interface ILocalIpcServer<T>
+    {
+    }
+}

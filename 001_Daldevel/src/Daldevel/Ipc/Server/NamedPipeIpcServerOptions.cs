@@ -1,0 +1,12 @@
+namespace Daldevel.Ipc.Server
+{
+    public class NamedPipeIpcServerOptions
+    {
+        public string PipeName { get; }
+
+        public NamedPipeIpcServerOptions(string pipeName)
+        {
+            PipeName = pipeName;
+        }
+    }
+}
