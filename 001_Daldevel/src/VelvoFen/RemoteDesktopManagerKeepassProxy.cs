@@ -112,9 +112,9 @@ namespace VelvoFen
             if (string.IsNullOrEmpty(entry))
                 return path;
 
-            return path.EndsWith(Path.DirectorySeparatorChar.ToString())
+            return path.EndsWith(@"\")
                 ? path + entry
-                : path + Path.DirectorySeparatorChar + entry;
+                : path + @"\" + entry;
         }
         private static string Normalize(string value)
         {
