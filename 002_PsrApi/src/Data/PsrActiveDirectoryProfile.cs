@@ -1,8 +1,6 @@
 using System;
 using System.Linq.Expressions;
 using PsrApi.Data.Enums;
-using PsrApi.Data.Extensions;
-using PsrApi.Helpers;
 
 namespace PsrApi.Data
 {

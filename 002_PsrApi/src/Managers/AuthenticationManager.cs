@@ -7,12 +7,13 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
-using MtoEncryptionLibV2.MtoEncryption;
+using JalrotorEncryptionLibV2.JalrotorEncryption;
 using Newtonsoft.Json;
 using PsrApi.Data;
 using PsrApi.Data.Enums;
 using PsrApi.Internals;
 using PsrApi.Internals.ServiceClients;
+using InternalObjects = PsrApi.Internals.InternalObjects;
 using Timer = System.Timers.Timer;
 
 namespace PsrApi.Managers

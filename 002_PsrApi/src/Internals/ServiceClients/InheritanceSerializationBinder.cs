@@ -13,6 +13,7 @@ using PsrApi.Data.DataKeys;
 using PsrApi.Data.Enums;
 using PsrApi.Internals.InternalObjects;
 using PsrApi.Synchronization;
+using AuthenticationField = PsrApi.Internals.AuthFlow.Data.AuthenticationField;
 using PsrContainerInfoField = PsrApi.Data.PsrContainerInfoField;
 using PsrContainerInfo = PsrApi.Data.PsrContainerInfo;
 using PsrContainerItem = PsrApi.Data.PsrContainerItem;

@@ -1,0 +1,6 @@
+namespace PsrApi.Data.Authentication.AdditionalObjects
+{
+    public class LoginLock
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace PsrApi.Data.Authentication.Enums
+{
+    public enum AuthenticationFieldType
+    {
+        Password,
+        Username,
+        Pin,
+        Token,
+        TokenUsername,
+        QrCode
+    }
+}
