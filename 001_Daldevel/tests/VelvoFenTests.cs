@@ -93,7 +93,10 @@ namespace VelvoFen.Tests
             }
             finally
             {
-                keepass.Kill();
+                if (!keepass.HasExited)
+                {
+                    keepass.Kill();
+                }
                 keepass.WaitForExit(10000);
                 Directory.Delete(dir, true);
             }
