@@ -210,7 +210,7 @@ namespace PsrServer
         private static JObject ReadToken(HttpRequest request)
         {
             string header = request.Headers["Token"].FirstOrDefault() ?? request.Headers["token2"].FirstOrDefault();
-            return header == null ? new JObject() : JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(header)));
+            return FromBase64Json(header) ?? new JObject();
         }
 
         private static JObject Typed(string typeName, object value)

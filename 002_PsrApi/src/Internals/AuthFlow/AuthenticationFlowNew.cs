@@ -46,13 +46,12 @@ namespace PsrApi.Internals.AuthFlow
         /// </summary>
         public AuthenticationRequirements GetNextRequirement()
         {
-            var configuration = _result as PossibleAuthConfigurationRequirements;
-            var requirements = configuration?.Requirements ?? (_result as PossibleAuthCredentialRequirements)?.Requirements;
+            var requirements = ServerRequirements();
             if (requirements == null) return null;
 
             return new AuthenticationRequirements()
             {
-                IsConfiguration = configuration != null,
+                IsConfiguration = _result is PossibleAuthConfigurationRequirements,
                 PossibleRequirements = requirements.Select(ToFillable).ToList()
             };
         }
@@ -128,9 +127,16 @@ namespace PsrApi.Internals.AuthFlow
 
         private T FindRequirement<T>() where T : AuthenticationRequirement
         {
-            var requirements = (_result as PossibleAuthCredentialRequirements)?.Requirements ??
-                               (_result as PossibleAuthConfigurationRequirements)?.Requirements;
-            return requirements?.OfType<T>().First();
+            return ServerRequirements()?.OfType<T>().First();
+        }
+
+        /// <summary>
+        /// The requirements of the server's last answer; null when it holds none.
+        /// </summary>
+        private List<AuthenticationRequirement> ServerRequirements()
+        {
+            return (_result as PossibleAuthCredentialRequirements)?.Requirements ??
+                   (_result as PossibleAuthConfigurationRequirements)?.Requirements;
         }
 
         private FillableAuthentication ToFillable(AuthenticationRequirement requirement)
