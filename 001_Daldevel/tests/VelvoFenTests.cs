@@ -9,6 +9,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace VelvoFen.Tests
@@ -58,38 +59,44 @@ namespace VelvoFen.Tests
             start.EnvironmentVariables["HOME"] = dir;
             start.EnvironmentVariables.Remove("XDG_CONFIG_HOME");
             var keepass = Process.Start(start);
+            NamedPipeProxyHandler handler = null;
             try
             {
                 var name = NamedPipeUtils.CreatePipeName("RDM.KeepassCommunicator");
-                using (var handler = new NamedPipeProxyHandler(name, 60000))
+                handler = new NamedPipeProxyHandler(name, 60000);
+                var proxy = new IRemoteDesktopManagerKeepassProxy__Implementation(handler);
+                var nl = Environment.NewLine;
+                var siteData = "alice" + nl + "s3cret" + nl + "CORP" + nl;
+
+                // Until KeePass has opened the file, the server throws and the caller gets the message.
+                // While KeePass loads it, the entry is not there yet, and GetItems would show its box,
+                // so wait for the last entry the file holds, then for the rest of the load.
+                var deadline = DateTime.UtcNow.AddSeconds(60);
+                string found = null;
+                while (found != siteData && DateTime.UtcNow < deadline)
                 {
-                    var proxy = new IRemoteDesktopManagerKeepassProxy__Implementation(handler);
-
-                    // Until KeePass has opened the file, the server throws and the caller gets the message.
-                    var deadline = DateTime.UtcNow.AddSeconds(60);
-                    string unknown = null;
-                    while (unknown == null && DateTime.UtcNow < deadline)
+                    try
                     {
-                        try
-                        {
-                            unknown = proxy.GetItemData("00000000000000000000000000000000");
-                        }
-                        catch (InvalidOperationException)
-                        {
-                            Thread.Sleep(500);
-                        }
+                        found = Within("GetItemData", () => proxy.GetItemData(site.Uuid.ToHexString()));
                     }
-                    Assert.Equal("", unknown);
-
-                    var items = proxy.GetItems().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-                    Assert.Equal(2, items.Length);
-                    Assert.Contains(site.Uuid.ToHexString() + @"|Root\Servers\Web\Site", items);
-                    Assert.Contains(mail.Uuid.ToHexString() + @"|Root\Mail", items);
-
-                    var nl = Environment.NewLine;
-                    Assert.Equal("alice" + nl + "s3cret" + nl + "CORP" + nl, proxy.GetItemData(site.Uuid.ToHexString()));
-                    Assert.Equal(path, proxy.SelectDatasource(path));
+                    catch (InvalidOperationException)
+                    {
+                    }
+                    if (found != siteData)
+                    {
+                        Thread.Sleep(500);
+                    }
                 }
+                Assert.Equal(siteData, found);
+                Thread.Sleep(2000);
+
+                var items = Within("GetItems", () => proxy.GetItems()).Split(new[] { nl }, StringSplitOptions.RemoveEmptyEntries);
+                Assert.Equal(2, items.Length);
+                Assert.Contains(site.Uuid.ToHexString() + @"|Root\Servers\Web\Site", items);
+                Assert.Contains(mail.Uuid.ToHexString() + @"|Root\Mail", items);
+
+                Assert.Equal("", Within("GetItemData", () => proxy.GetItemData("00000000000000000000000000000000")));
+                Assert.Equal(path, Within("SelectDatasource", () => proxy.SelectDatasource(path)));
             }
             finally
             {
@@ -98,8 +105,22 @@ namespace VelvoFen.Tests
                     keepass.Kill();
                 }
                 keepass.WaitForExit(10000);
+                handler?.Dispose();
                 Directory.Delete(dir, true);
             }
+        }
+
+        /// <summary>
+        /// Runs one call to the plug-in and fails the test if it has not come back within a minute.
+        /// </summary>
+        private static T Within<T>(string call, Func<T> body)
+        {
+            var task = Task.Run(body);
+            if (Task.WaitAny(new Task[] { task }, TimeSpan.FromMinutes(1)) < 0)
+            {
+                Assert.Fail(call + " did not come back within a minute");
+            }
+            return task.GetAwaiter().GetResult();
         }
 
         private static PwEntry AddEntry(PwGroup group, string title, string user, string password)
