@@ -11,7 +11,7 @@ namespace PsrApiExample
     /// Signs in to a password server and shows what came back, then signs out.
     /// Usage: PsrApiExample [--flow] server database user password [value ...]
     /// Each further value answers the next request (a one-time password, a new password); missing
-    /// ones are read from standard input.
+    /// ones are read from standard input; when that runs out, the example stops with exit code 1.
     /// </summary>
     public static class Program
     {
@@ -30,7 +30,16 @@ namespace PsrApiExample
             string Next(string prompt)
             {
                 Console.Write(prompt + ": ");
-                if (values.Count == 0) return Console.ReadLine();
+                if (values.Count == 0)
+                {
+                    var line = Console.ReadLine();
+                    if (line == null)
+                    {
+                        Console.Error.WriteLine("No more input for: " + prompt);
+                        Environment.Exit(1);
+                    }
+                    return line;
+                }
                 Console.WriteLine(values.Peek());
                 return values.Dequeue();
             }
