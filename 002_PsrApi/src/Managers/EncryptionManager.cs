@@ -58,11 +58,12 @@ namespace PsrApi.Managers
         }
 
         /// <summary>
-        /// Salt, user hash and private key sealed with the password, each as Base64, as the server
-        /// keeps them for a password.
+        /// Opens the private key with the old password and gives salt, user hash and private key
+        /// sealed with the new password, each as Base64, as the server keeps them for a password.
         /// </summary>
-        internal string[] SealUserKeyWithPassword(byte[] privateKey, string password)
+        internal string[] ResealUserKeyWithPassword(string oldPassword, byte[] userRightKey, string password)
         {
+            var privateKey = Decrypt(oldPassword.GetBytes(), userRightKey);
             byte[] salt = null;
             var userHash = CalculateUserAuthenticationHash(password.GetBytes(), ref salt);
             return new[]

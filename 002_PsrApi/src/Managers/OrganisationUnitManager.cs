@@ -28,8 +28,7 @@ namespace PsrApi.Managers
         public async Task ChangeCurrentOrganisationUnitUserPassword(string oldPassword, string newPassword)
         {
             var userRightKey = Convert.FromBase64String(await _psrApi.MultiFactorAuthServiceClient.GetCurrentUserRightKey());
-            var privateKey = EncryptionManager.Decrypt(oldPassword.GetBytes(), userRightKey);
-            var newPasswordData = EncryptionManager.SealUserKeyWithPassword(privateKey, newPassword);
+            var newPasswordData = EncryptionManager.ResealUserKeyWithPassword(oldPassword, userRightKey, newPassword);
             await _psrApi.ServiceClient.ChangeCurrentOrganisationUnitUserPassword(newPasswordData[0], newPasswordData[1], newPasswordData[2]);
         }
     }

@@ -75,8 +75,7 @@ namespace PsrApi.Internals.AuthFlow
             else if (filledAuthentication is FillableChangePasswordAuthentication passwordChange)
             {
                 var userRightKey = FindRequirement<PasswordHashAuthConfigurationRequirement>().UserRightKey;
-                var privateKey = _psrApi.EncryptionManager.Decrypt(_password.GetBytes(), userRightKey);
-                var sealedValues = _psrApi.EncryptionManager.SealUserKeyWithPassword(privateKey, passwordChange.NewPassword);
+                var sealedValues = _psrApi.EncryptionManager.ResealUserKeyWithPassword(_password, userRightKey, passwordChange.NewPassword);
                 fields = new[] { "salt", "userhash", "userrightkey" }
                     .Select((key, i) => new AuthenticationField() { Key = key, Value = sealedValues[i] }).ToList();
                 _password = passwordChange.NewPassword;
