@@ -210,7 +210,7 @@ namespace PsrServer
         private static JObject ReadToken(HttpRequest request)
         {
             string header = request.Headers["Token"].FirstOrDefault() ?? request.Headers["token2"].FirstOrDefault();
-            return FromBase64Json(header) ?? new JObject();
+            return FromBase64Json<JObject>(header) ?? new JObject();
         }
 
         private static JObject Typed(string typeName, object value)
@@ -291,9 +291,9 @@ namespace PsrServer
                    CheckOneTimePassword(user.GoogleAuthenticatorSecret, (string)authOption?["_resultValues"]?["OneTimeToken"]);
         }
 
-        private static JObject FromBase64Json(string value)
+        private static T FromBase64Json<T>(string value) where T : JToken
         {
-            return value == null ? null : JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(value)));
+            return value == null ? null : (T)JToken.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(value)));
         }
 
         private object MultiFactorAuth(string method, JObject token, JArray args)
@@ -316,7 +316,7 @@ namespace PsrServer
                         })
                     };
                 case "CheckAuthentication":
-                    var options = JArray.Parse(Encoding.UTF8.GetString(Convert.FromBase64String((string)args[0])));
+                    var options = FromBase64Json<JArray>((string)args[0]);
                     return CheckAuthOption(CheckUserHash(token, true), options.FirstOrDefault() as JObject) ? "Success" : "Failed";
                 case "StartAuthentication":
                     if (_seed.Databases.Any(d => (string)d["Name"] == (string)args[0] && !(bool)d["NewProcedure"]))
@@ -447,7 +447,7 @@ namespace PsrServer
         {
             var user = CheckUserHash(token, true);
             if (user.GoogleAuthenticatorSetupDue) throw new ServerError("AuthenticatorNeedsToBeInitialized");
-            if (!CheckAuthOption(user, FromBase64Json((string)token["AuthOptions"]))) throw new ServerError("MultiFactorAuthenticationFailed");
+            if (!CheckAuthOption(user, FromBase64Json<JObject>((string)token["AuthOptions"]))) throw new ServerError("MultiFactorAuthenticationFailed");
             return NewSession(user).Id;
         }
 
