@@ -1,6 +1,7 @@
 // Stand-in for the maker's encryption library, which cannot be had: real cryptography with .NET's
 // own classes (PBKDF2, ECDH and ECDSA on P-256, AES-GCM), in a format of its own.
 using System;
+using System.Linq;
 using System.Security.Cryptography;
 
 namespace JalrotorEncryptionLibV2.JalrotorEncryption
@@ -117,13 +118,7 @@ namespace JalrotorEncryptionLibV2.JalrotorEncryption
 
         private static byte[] Concat(params byte[][] parts)
         {
-            var result = new byte[0];
-            foreach (var part in parts)
-            {
-                result = [.. result, .. part];
-            }
-
-            return result;
+            return parts.SelectMany(part => part).ToArray();
         }
     }
 }
