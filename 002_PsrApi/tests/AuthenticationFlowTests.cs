@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
 using PsrApi;
-using PsrApi.Data;
 using PsrApi.Data.Enums;
 using PsrApi.Internals.AuthFlow;
 using PsrApi.Internals.AuthFlow.Data;
@@ -34,8 +33,7 @@ namespace PsrApiTests
             Assert.Null(flow.GetNextRequirement());
             Assert.Equal("bob", flow.GetNameOfUser());
             Assert.Equal(PsrSessionState.Connected, api.SessionState);
-            Assert.Equal("payroll-secret", await api.UserKeyManager.DecryptContainerItem(
-                new PsrContainerItem { Id = System.Guid.Parse("c0a80101-0000-4000-8000-000000000006"), Encrypted = true }));
+            Assert.Equal("payroll-secret", await api.UserKeyManager.DecryptContainerItem(Item(6)));
         }
 
         [Fact]

@@ -90,7 +90,7 @@ namespace PsrApiTests
             Assert.Equal(PsrSessionState.Connected, api.SessionState);
             Assert.Equal("alice", api.CurrentUser.UserName);
             Assert.True(api.AuthenticationManager.IsRealtimeConnected());
-            Assert.Equal("mail-secret", await api.UserKeyManager.DecryptContainerItem(new PsrApi.Data.PsrContainerItem { Id = Mail, Encrypted = true }));
+            Assert.Equal("mail-secret", await api.UserKeyManager.DecryptContainerItem(Item(1)));
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using OtpNet;
+using PsrApi.Data;
 using PsrServer;
 using Xunit;
 
@@ -13,7 +14,6 @@ namespace PsrApiTests
     /// </summary>
     public abstract class StandInTest : IAsyncLifetime
     {
-        protected static readonly Guid Mail = Guid.Parse("c0a80101-0000-4000-8000-000000000001");
         protected const string BobSecret = "JBSWY3DPEHPK3PXP";
         private WebApplication _server;
         protected string Url;
@@ -28,6 +28,14 @@ namespace PsrApiTests
         public async Task DisposeAsync()
         {
             await _server.DisposeAsync();
+        }
+
+        /// <summary>
+        /// The seed's container item with the given number (1 mail ... 7 note).
+        /// </summary>
+        protected static PsrContainerItem Item(int number, bool encrypted = true)
+        {
+            return new PsrContainerItem { Id = Guid.Parse("c0a80101-0000-4000-8000-00000000000" + number), Encrypted = encrypted };
         }
 
         protected static string OneTimePassword(string base32Secret)

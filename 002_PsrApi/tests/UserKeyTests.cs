@@ -2,18 +2,12 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using PsrApi;
-using PsrApi.Data;
 using Xunit;
 
 namespace PsrApiTests
 {
     public class UserKeyTests : StandInTest
     {
-        private static PsrContainerItem Item(int number, bool encrypted = true)
-        {
-            return new PsrContainerItem { Id = Guid.Parse("c0a80101-0000-4000-8000-00000000000" + number), Encrypted = encrypted };
-        }
-
         [Fact]
         public async Task ValuesOpenThroughUserRoleAndReleasedSeal()
         {
