@@ -75,16 +75,13 @@ namespace VelvoFen.Tests
                 string found = null;
                 while (found != siteData && DateTime.UtcNow < deadline)
                 {
+                    Thread.Sleep(500);
                     try
                     {
                         found = Within("GetItemData", () => proxy.GetItemData(site.Uuid.ToHexString()));
                     }
                     catch (InvalidOperationException)
                     {
-                    }
-                    if (found != siteData)
-                    {
-                        Thread.Sleep(500);
                     }
                 }
                 Assert.Equal(siteData, found);
