@@ -31,7 +31,7 @@ namespace PsrApiTests
         }
 
         /// <summary>
-        /// The seed's container item with the given number (1 mail ... 7 note).
+        /// The seed's container item with the given number (1 mail ... 8 ledger).
         /// </summary>
         protected static PsrContainerItem Item(int number, bool encrypted = true)
         {

@@ -17,6 +17,19 @@ namespace PsrApiTests
             Assert.Equal("router-secret", await api.UserKeyManager.DecryptContainerItem(Item(2)));
             Assert.Equal("vault-secret", await api.UserKeyManager.DecryptContainerItem(Item(3)));
             Assert.Equal("", await api.UserKeyManager.DecryptContainerItem(Item(7, false)));
+            Assert.Equal("ledger-secret", await api.UserKeyManager.DecryptContainerItem(Item(8)));
+        }
+
+        [Fact]
+        public async Task KeysLoadAfterAFailedLoad()
+        {
+            var api = await SignIn("alice", "Alice-Pass1");
+            api.UserKeyManager.SetUserKeys(null);
+
+            await Assert.ThrowsAnyAsync<Exception>(() => api.UserKeyManager.InitializeUserKeys("wrong"));
+            await api.UserKeyManager.InitializeUserKeys("Alice-Pass1");
+
+            Assert.Equal("router-secret", await api.UserKeyManager.DecryptContainerItem(Item(2)));
         }
 
         [Fact]

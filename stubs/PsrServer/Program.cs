@@ -156,13 +156,21 @@ namespace PsrServer
             {
                 var dataKey = RandomNumberGenerator.GetBytes(32);
                 _sealedValues[item.Id] = JalrotorEncryption.Encrypt(dataKey, Encoding.UTF8.GetBytes(item.Value));
-                foreach (var name in item.Legitimates)
+                foreach (var (id, publicKey) in item.Legitimates.Select(Legitimate))
                 {
-                    var user = _seed.Users.FirstOrDefault(u => u.UserName == name);
-                    var role = _seed.Roles.FirstOrDefault(r => r.Name == name);
-                    AddRight(item.Id, user?.Id ?? role.Id, user?.PublicKey ?? role.PublicKey, dataKey, item.Seal);
+                    AddRight(item.Id, id, publicKey, dataKey, item.Seal);
                 }
             }
+        }
+
+        /// <summary>
+        /// The user or role of that name, with its public key.
+        /// </summary>
+        private (Guid Id, byte[] PublicKey) Legitimate(string name)
+        {
+            var user = _seed.Users.FirstOrDefault(u => u.UserName == name);
+            var role = _seed.Roles.FirstOrDefault(r => r.Name == name);
+            return (user?.Id ?? role.Id, user?.PublicKey ?? role.PublicKey);
         }
 
         private void AddRight(Guid dataId, Guid legitimateId, byte[] publicKey, byte[] key, SeedSeal seal)
@@ -510,23 +518,24 @@ namespace PsrServer
                     return _rights.Where(r => r.DataId == (Guid)args[0]).Select(TypedRight);
                 case "BreakSeal":
                     var seal = _seed.ContainerItems.Select(i => i.Seal).FirstOrDefault(s => s?.Id == (Guid)args[0]) ?? throw new ServerError("ObjectNotFound");
-                    // Only a release in force carries the seal key, sealed to the user it is released to.
+                    // A seal key for each user or role that the seal is released to; only a release in
+                    // force carries the seal key, sealed to that user or role.
                     var inForce = seal.ReleaseExpiresUtc == null || seal.ReleaseExpiresUtc > DateTime.UtcNow;
                     return Typed(Structure + "Seal, PsrDataLayer", new
                     {
                         seal.Id,
-                        Keys = new[]
-                        {
+                        Keys = seal.ReleasedTo.Select(Legitimate).Select(l =>
                             Typed(Structure + "SealKey, PsrDataLayer", new
                             {
-                                KeyReleases = _seed.Users.Where(u => seal.ReleasedTo.Contains(u.UserName)).Select(u =>
+                                KeyReleases = new[]
+                                {
                                     Typed(Structure + "SealKeyRelease, PsrDataLayer", new
                                     {
-                                        LegitimateId = u.Id,
-                                        LegitimateSealKey = inForce ? JalrotorEncryption.EncryptWithPublicKey(u.PublicKey, seal.Key) : null
-                                    }))
-                            })
-                        }
+                                        LegitimateId = l.Id,
+                                        LegitimateSealKey = inForce ? JalrotorEncryption.EncryptWithPublicKey(l.PublicKey, seal.Key) : null
+                                    })
+                                }
+                            }))
                     });
                 case "GetSealOpenType":
                     var itemSeal = _seed.ContainerItems.FirstOrDefault(i => i.Id == (Guid)args[1] && i.Seal?.Id == (Guid)args[0])?.Seal;

@@ -50,10 +50,11 @@ namespace PsrApi.Internals
         internal async Task InitializeUserKeys(string password)
         {
             // Runs only once per manager and only with a logged-in user; a second call keeps the
-            // existing keys even if the password differs.
+            // existing keys even if the password differs. The keys are set only once all of them
+            // are open, so a failed run leaves Keys null and a later call tries again.
             if (Keys == null && _psrApi.CurrentUser != null)
             {
-                Keys = new List<Key>();
+                var keys = new List<Key>();
                 var currentUserId = _psrApi.CurrentUser.Id;
                 var roles = await _roleManager.GetUserRoles(currentUserId);
 
@@ -67,7 +68,7 @@ namespace PsrApi.Internals
                 // password fails here.
                 var privateKeyWithCurrentUserPassword = _psrApi.EncryptionManager.Decrypt(password.GetBytes(), Convert.FromBase64String(currentUserRightKeyBase64));
 
-                Keys.Add(new Key
+                keys.Add(new Key
                 {
                     Id = currentUserId,
                     PrivateKey = privateKeyWithCurrentUserPassword
@@ -81,12 +82,14 @@ namespace PsrApi.Internals
                     // private key unlocked just above.
                     var rolePrivateKey = _psrApi.EncryptionManager.Decrypt(privateKeyWithCurrentUserPassword, roleRight.RightKey);
 
-                    Keys.Add(new Key
+                    keys.Add(new Key
                     {
                         Id = roleRight.DataId,
                         PrivateKey = rolePrivateKey
                     });
                 }
+
+                Keys = keys;
             }
         }
 
@@ -273,9 +276,9 @@ namespace PsrApi.Internals
         {
             if (rights == null || seal == null) return null;
 
-            // Chooses the seal key whose releases include any loaded key, but the release used
-            // next must belong to the user personally.
-            var ownSealKey = seal.Keys.FirstOrDefault(k => k.KeyReleases.Any(r => r.LegitimateSealKey != null && Keys.Any(l => l.Id == r.LegitimateId)));
+            // Chooses the seal key that holds a release for the user personally, the release used
+            // next.
+            var ownSealKey = seal.Keys.FirstOrDefault(k => k.KeyReleases.Any(r => r.LegitimateSealKey != null && r.LegitimateId == userId));
             var sealRelease = ownSealKey?.KeyReleases.FirstOrDefault(r => r.LegitimateSealKey != null && r.LegitimateId == userId);
             if (sealRelease == null) return null;
 

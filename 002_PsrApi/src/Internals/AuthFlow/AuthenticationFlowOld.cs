@@ -131,13 +131,12 @@ namespace PsrApi.Internals.AuthFlow
         #region helpers
         
         /// <summary>
-        /// The step is derived only from the first entry of the current requirement, so callers
-        /// must set _currentRequirement before any call; a null requirement after completion throws
-        /// here rather than reporting completion.
+        /// The step is derived only from the first entry of the current requirement; a null
+        /// requirement, after completion or before StartLogin, reports completion.
         /// </summary>
         private AuthenticationStep GetCurrentAuthenticationStep()
         {
-            var fillableAuth = _currentRequirement.PossibleRequirements.FirstOrDefault();
+            var fillableAuth = _currentRequirement?.PossibleRequirements.FirstOrDefault();
             if (fillableAuth == null)
             {
                 return AuthenticationStep.AuthenticationCompleted;
