@@ -21,6 +21,8 @@ namespace VelvoFen
 
         public string GetItemData(string data)
         {
+            if (!Host.Database.IsOpen) return "";
+
             var r = Host.Database.RootGroup.GetEntries(true);
 
             StringBuilder sb = new StringBuilder();
