@@ -276,10 +276,8 @@ namespace PsrApi.Internals
         {
             if (rights == null || seal == null) return null;
 
-            // Chooses the seal key that holds a release for the user personally, the release used
-            // next.
-            var ownSealKey = seal.Keys.FirstOrDefault(k => k.KeyReleases.Any(r => r.LegitimateSealKey != null && r.LegitimateId == userId));
-            var sealRelease = ownSealKey?.KeyReleases.FirstOrDefault(r => r.LegitimateSealKey != null && r.LegitimateId == userId);
+            // The release for the user personally, on whichever of the seal's keys it sits.
+            var sealRelease = seal.Keys.SelectMany(k => k.KeyReleases).FirstOrDefault(r => r.LegitimateSealKey != null && r.LegitimateId == userId);
             if (sealRelease == null) return null;
 
             var userKey = Keys.FirstOrDefault(k => k.Id == sealRelease.LegitimateId);
