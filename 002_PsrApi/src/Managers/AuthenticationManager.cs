@@ -31,7 +31,7 @@ namespace PsrApi.Managers
         /// Invoked only after the inactivity timer has logged the user out, not after an explicit
         /// Logout call.
         /// </summary>
-        private readonly Action _sessionExiredCallback;
+        private readonly Action _sessionExpiredCallback;
         private IAuthenticationToken _authToken;
         private PsrRealtime _realtimeConnection;
         private bool _activeDirectoryAuth;
@@ -52,12 +52,12 @@ namespace PsrApi.Managers
 
         internal AuthenticationManager(PsrApi psrApi, OrganisationUnitManager organisationUnitManager,
             UserKeyManager userKeyManager, PsrRealtime realtimeConnection, OptionManager optionManager,
-            Action sessionExiredCallback) : base(psrApi)
+            Action sessionExpiredCallback) : base(psrApi)
         {
             _ouManager = organisationUnitManager;
             _userKeyManager = userKeyManager;
             _optionManager = optionManager;
-            _sessionExiredCallback = sessionExiredCallback;
+            _sessionExpiredCallback = sessionExpiredCallback;
             _realtimeConnection = realtimeConnection;
             _clientInstanceId = Guid.NewGuid().ToString("D");
             _sessionExpirationDuration = null;
@@ -388,9 +388,9 @@ namespace PsrApi.Managers
             }
         }
 
-        private byte[] SignHash(byte[] pbkdf2Key, byte[] decryptedPrivateKey)
+        private byte[] SignHash(byte[] hash, byte[] decryptedPrivateKey)
         {
-            return EncryptionManager.SignData(decryptedPrivateKey, pbkdf2Key);
+            return EncryptionManager.SignData(decryptedPrivateKey, hash);
         }
 
         /// <summary>
@@ -402,8 +402,7 @@ namespace PsrApi.Managers
             var urk = await _psrApi.MultiFactorAuthServiceClient.GetCurrentUserRightKey();
             var urkData = Convert.FromBase64String(urk);
             var decryptedUrk = EncryptionManager.Decrypt(password.GetBytes(), urkData);
-            var timeStamp = DateTime.UtcNow;
-            var timeData = timeStamp.ToString("s") + "Z"; // Example: 2021-05-06T00:36:54Z
+            var timeData = DateTime.UtcNow.ToString("s") + "Z"; // Example: 2021-05-06T00:36:54Z
             var sessionIdAndTimeData = Sha256Hash(_authToken.SessionId + ";" + timeData);
             var csrfToken = Convert.ToBase64String(SignHash(sessionIdAndTimeData.GetBytes(), decryptedUrk));
             _psrApi.ServiceClient.CsrfToken = csrfToken + ";" + _authToken.SessionId + ";" + timeData;
@@ -492,7 +491,7 @@ namespace PsrApi.Managers
                 !_sessionExpirationDuration.HasValue) return;
 
             await Logout();
-            _sessionExiredCallback?.Invoke();
+            _sessionExpiredCallback?.Invoke();
         }
 
         /// <summary>
