@@ -69,8 +69,7 @@ namespace PsrApi.Internals.AuthFlow
 
         private bool IsNewLoginNotSupportedException(Exception ex)
         {
-            var lskey = ex as PsrApiException;
-            return lskey != null && lskey.ExceptionCode == PsrApiExceptionCode.ConnectionToServerDown;
+            return ex is PsrApiException apiException && apiException.ExceptionCode == PsrApiExceptionCode.ConnectionToServerDown;
         }
     }
 }

@@ -158,8 +158,7 @@ namespace PsrApi.Internals.AuthFlow
 
         private void SetMfaFieldsFromFilledAuthentication(FillableAuthentication filledAuthentication)
         {
-            var oldMfa = ConvertToOldMfa(filledAuthentication);
-            _requiredMfa.RequiredFields = oldMfa;
+            _requiredMfa.RequiredFields = ConvertToOldMfa(filledAuthentication);
         }
 
         /// <summary>
@@ -175,9 +174,7 @@ namespace PsrApi.Internals.AuthFlow
                 return;
             }
 
-            var requirement = ConvertToRequirements(request);
-
-            _currentRequirement = requirement;
+            _currentRequirement = ConvertToRequirements(request);
         }
 
         /// <summary>
@@ -218,7 +215,7 @@ namespace PsrApi.Internals.AuthFlow
 
         private AuthenticationRequirements ConvertToRequirements(PsrMultiFactorAuthenticationRequest request)
         {
-            var fillableAuth = ConvertToFillalbeAuthentication(request);
+            var fillableAuth = ConvertToFillableAuthentication(request);
 
             // AuthType holds the requirement class name, the same string IsPasswordAuthentication
             // compares against; an unknown factor type throws.
@@ -256,7 +253,7 @@ namespace PsrApi.Internals.AuthFlow
             };
         }
 
-        private FillableAuthentication ConvertToFillalbeAuthentication(PsrMultiFactorAuthenticationRequest request)
+        private FillableAuthentication ConvertToFillableAuthentication(PsrMultiFactorAuthenticationRequest request)
         {
             FillableAuthentication fillableAuthentication = null;
 
@@ -273,9 +270,9 @@ namespace PsrApi.Internals.AuthFlow
             if (fillableAuthentication is DynamicFillableAuthentication fillable)
             {
                 fillable.Fields = new List<AuthenticationField>();
-                foreach (var filed in request.RequiredFields)
+                foreach (var field in request.RequiredFields)
                 {
-                    var newField = ConvertField(filed);
+                    var newField = ConvertField(field);
                     fillable.Fields.Add(newField);
                 }
             }

@@ -62,7 +62,7 @@ namespace PsrApi.Internals.AuthFlow.Data
         {
             if (Policy == null)
             {
-                return new PolicyPasswordValidationResult() {IsValid = true, Errors = new List<PsrApiExceptionCode>()};;
+                return new PolicyPasswordValidationResult() {IsValid = true, Errors = new List<PsrApiExceptionCode>()};
             }
             return PasswordManager.ValidatePassword(Policy, NewPassword,
                 string.IsNullOrWhiteSpace(Username) ? null : new List<string>() { Username });
