@@ -58,10 +58,10 @@ namespace PsrApi.Internals
                 var currentUserId = _psrApi.CurrentUser.Id;
                 var roles = await _roleManager.GetUserRoles(currentUserId);
 
-                var roleRightsTask = roles.Select(ur => _rightManager.GetLegitimateDataRight(ur.Id, currentUserId, PsrRights.RightRead));
+                var roleRightTasks = roles.Select(ur => _rightManager.GetLegitimateDataRight(ur.Id, currentUserId, PsrRights.RightRead));
                 // All role rights are fetched in parallel before the user key is unlocked, so one
                 // failed request aborts the whole initialization.
-                var roleRights = (await Task.WhenAll(roleRightsTask)).AsEnumerable();
+                var roleRights = (await Task.WhenAll(roleRightTasks)).AsEnumerable();
 
                 var currentUserRightKeyBase64 = await _psrApi.MultiFactorAuthServiceClient.GetCurrentUserRightKey();
                 // The user's private key is stored encrypted with the login password; a wrong
@@ -290,8 +290,8 @@ namespace PsrApi.Internals
             {
                 // The release holds the seal key encrypted for the user; that seal key then opens
                 // the sealed right key.
-                var sealKeyRelease = _psrApi.EncryptionManager.Decrypt(userKey.PrivateKey, sealRelease.LegitimateSealKey);
-                return _psrApi.EncryptionManager.Decrypt(sealKeyRelease, rightToBeDecrypted.RightKey);
+                var sealKey = _psrApi.EncryptionManager.Decrypt(userKey.PrivateKey, sealRelease.LegitimateSealKey);
+                return _psrApi.EncryptionManager.Decrypt(sealKey, rightToBeDecrypted.RightKey);
             } catch (Exception) { /*do not break, cause break seal has already been called*/ }
 
             return null;
