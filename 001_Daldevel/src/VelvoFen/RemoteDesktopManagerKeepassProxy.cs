@@ -23,20 +23,20 @@ namespace VelvoFen
         {
             if (!Host.Database.IsOpen) return "";
 
-            var r = Host.Database.RootGroup.GetEntries(true);
+            var entries = Host.Database.RootGroup.GetEntries(true);
 
             StringBuilder sb = new StringBuilder();
 
-            foreach (var item in r)
+            foreach (var item in entries)
             {
                 if (item.Uuid.ToHexString() == data)
                 {
                     sb.AppendLine(item.Strings.GetSafe("UserName").ReadString());
                     sb.AppendLine(item.Strings.GetSafe("Password").ReadString());
 
-                    var ps = item.Strings.GetSafe("Domain");
-                    if (ps == null) break;
-                    sb.AppendLine(ps.ReadString());
+                    var domain = item.Strings.GetSafe("Domain");
+                    if (domain == null) break;
+                    sb.AppendLine(domain.ReadString());
                     break;
                 }
             }
@@ -51,11 +51,11 @@ namespace VelvoFen
                 return null;
             }
 
-            PwObjectList<PwEntry> r = Host.Database.RootGroup.GetEntries(true);
+            PwObjectList<PwEntry> entries = Host.Database.RootGroup.GetEntries(true);
 
             StringBuilder sb = new StringBuilder();
 
-            foreach (PwEntry entry in r)
+            foreach (PwEntry entry in entries)
             {
                 sb.AppendLine(
                     entry.Uuid.ToHexString()
@@ -90,15 +90,15 @@ namespace VelvoFen
             if (string.IsNullOrEmpty(databasePath))
                 return false;
 
-            foreach (var ds in Host.MainWindow.DocumentManager.Documents)
+            foreach (var document in Host.MainWindow.DocumentManager.Documents)
             {
-                if (ds.LockedIoc == null || ds.LockedIoc.Path.Length == 0)
+                if (document.LockedIoc == null || document.LockedIoc.Path.Length == 0)
                 {
-                    if (ds.Database.IOConnectionInfo.Path.Trim().ToLower() == databasePath.Trim().ToLower())
+                    if (document.Database.IOConnectionInfo.Path.Trim().ToLower() == databasePath.Trim().ToLower())
                     {
                         Host.MainWindow.Invoke(new MethodInvoker(() =>
                         {
-                            Host.MainWindow.MakeDocumentActive(ds);
+                            Host.MainWindow.MakeDocumentActive(document);
                         }));
                         return true;
                     }
